@@ -12,7 +12,7 @@ namespace PelraLio.PUpload.Services
         public void Write(PuploadLoggingModel log)
         {
             // create the Documents directory if it does not exist
-            string certPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments);
+            string certPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify);
             if (!Directory.Exists(certPath))
             {
                 Directory.CreateDirectory(certPath);
