@@ -82,13 +82,16 @@ namespace PelraLio.PUpload.Tests
         [Fact]
         public void UploadsFileAndPrintsReplyAndPushedStatus()
         {
-            var output = Run($"/url:{_server.Url} /file:{_small} /key:{ServerFixture.ApiKey} /template:Default",
-                "Pupload waiting for the server response.", "patrons.csv received: 3 rows, template Default.", "patrons.csv: 3 rows imported.");
+            const string waiting = "Pupload waiting for the server response.";
+            const string reply = "patrons.csv received: 3 rows, template Default.";
+            const string status = "patrons.csv: 3 rows imported.";
 
-            Assert.Contains("Pupload waiting for the server response.", output);
-            Assert.Contains("patrons.csv received: 3 rows, template Default.", output);
-            Assert.Contains("patrons.csv: 3 rows imported.", output);
-            Assert.EndsWith($"\"{_server.Url}\",\"{_small}\",\"Default\",\"patrons.csv received: 3 rows, template Default.\"", File.ReadAllLines(LogPath)[1]);
+            var output = Run($"/url:{_server.Url} /file:{_small} /key:{ServerFixture.ApiKey} /template:Default", waiting, reply, status);
+
+            Assert.Contains(waiting, output);
+            Assert.Contains(reply, output);
+            Assert.Contains(status, output);
+            Assert.EndsWith($"\"{_server.Url}\",\"{_small}\",\"Default\",\"{reply}\"", File.ReadAllLines(LogPath)[1]);
         }
 
         [Theory]
