@@ -12,12 +12,12 @@ namespace PelraLio.PUpload.Services
         public void Write(PuploadLoggingModel log)
         {
             // create the Documents directory if it does not exist
-            string certPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify);
-            if (!Directory.Exists(certPath))
+            string documentsPath = Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify);
+            if (!Directory.Exists(documentsPath))
             {
-                Directory.CreateDirectory(certPath);
+                Directory.CreateDirectory(documentsPath);
             }
-            string finalPath = Path.Combine(certPath, _fileName);
+            string finalPath = Path.Combine(documentsPath, _fileName);
             StringBuilder logText = new StringBuilder();
             if (File.Exists(finalPath))
             {
