@@ -1,6 +1,7 @@
 using MatthiWare.CommandLine;
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json;
+using PelraLio.PUpload.Helpers;
 using PelraLio.PUpload.Models;
 using PelraLio.PUpload.Services;
 using System;
@@ -27,10 +28,10 @@ namespace PelraLio.PUpload
 
                 if (pUploadModel.Url == null || pUploadModel.File == null || pUploadModel.Key == null)
                 {
-                    Console.WriteLine($"Usage: /url:{{PelraLio URL}} /file:{{filespec}} /key:{{API key}} /template:{{name of custom template}}");
+                    Console.WriteLine(Message.usage);
                     logger.Write(new PuploadLoggingModel
                     {
-                        Response = $"Usage: /url:{{PelraLio URL}} /file:{{filespec}} /key:{{API key}} /template:{{name of custom template}}"
+                        Response = Message.usage
                     });
                     return;
                 }
@@ -50,7 +51,7 @@ namespace PelraLio.PUpload
                 var fileInfo = new FileInfo(pUploadModel.File);
                 if (!fileInfo.Exists)
                 {
-                    puploadLogging.Response = $"File not found";
+                    puploadLogging.Response = Message.fileNotFound;
                     Console.WriteLine(puploadLogging.Response);
                     logger.Write(puploadLogging);
                     return;
@@ -79,7 +80,7 @@ namespace PelraLio.PUpload
                     try
                     {
                         using PuploadService uploadService = new PuploadService();
-                        Console.WriteLine($"Pupload waiting for the server response.");
+                        Console.WriteLine(Message.waitingResponse);
                         ResponseModel responseModel = JsonConvert.DeserializeObject<ResponseModel>(uploadService.UploadPatronDataAsync(pUploadModel).Result);
                         puploadLogging.Response = responseModel.message;
                     }
@@ -90,7 +91,7 @@ namespace PelraLio.PUpload
                 }
                 else
                 {
-                    puploadLogging.Response = "File size exceed limit of 2 MB.";
+                    puploadLogging.Response = Message.fileSize;
                 }
                 Console.WriteLine(puploadLogging.Response);
                 logger.Write(puploadLogging);
@@ -98,10 +99,10 @@ namespace PelraLio.PUpload
             }
             else
             {
-                Console.WriteLine($"Usage: /url:{{PelraLio URL}} /file:{{filespec}} /key:{{API key}} /template:{{name of custom template}}");
+                Console.WriteLine(Message.usage);
                 logger.Write(new PuploadLoggingModel
                 {
-                    Response = $"Usage: /url:{{PelraLio URL}} /file:{{filespec}} /key:{{API key}} /template:{{name of custom template}}"
+                    Response = Message.usage
                 });
             }
         }
