@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PelraLio.PUpload.Helpers;
 using PelraLio.PUpload.Models;
 using System;
 using System.IO;
@@ -16,13 +17,13 @@ namespace PelraLio.PUpload.Services
                 using (MultipartFormDataContent form = new MultipartFormDataContent())
                 using (HttpClient client = new HttpClient())
                 {
-                    Uri uri = new Uri(puploadModel.Url + "/api/Patron/v2/pupload");
+                    Uri uri = new Uri(puploadModel.Url + API.postUrl);
                     byte[] fileContent = File.ReadAllBytes(puploadModel.File);
-                    form.Add(new StringContent(puploadModel.Key), $"Key");
-                    form.Add(new StreamContent(new MemoryStream(fileContent)), "File", puploadModel.File);
+                    form.Add(new StringContent(puploadModel.Key), PuploadArguments._key);
+                    form.Add(new StreamContent(new MemoryStream(fileContent)), PuploadArguments._file, puploadModel.File);
                     if (puploadModel.Template != null)
                     {
-                        form.Add(new StringContent(puploadModel.Template), "Template");
+                        form.Add(new StringContent(puploadModel.Template), PuploadArguments._template);
                     }
                     client.Timeout = TimeSpan.FromMinutes(20);
                     var response = await client.PostAsync(uri, form);
