@@ -15,7 +15,7 @@ namespace PelraLio.PUpload
         static async Task Main(string[] args)
         {
             var logger = new PuploadLoggingServices();
-            if (args.Length >= 0 && args.Length > 2)
+            if (args.Length > 2)
             {
                 var parserOptions = new CommandLineParserOptions
                 {
